@@ -1,0 +1,66 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+using UnityEngine;
+
+namespace Veldanix.Arcolib
+{
+	/// <summary>
+	/// Sequential layout that native code fills. Each BarcodeSymbol is large, because its data
+	/// buffer is held inline.
+	/// </summary>
+	[StructLayout (LayoutKind.Sequential)]
+	public struct BarcodeSymbolFrame : ISymbolFrame<BarcodeSymbol>, IEnumerable<BarcodeSymbol>, IEnumerable
+	{
+		[DllImportAttribute ("arco", CallingConvention = CallingConvention.Cdecl)]
+		static extern void BarcodeSymbolFrameCopyTo (ref BarcodeSymbolFrame src, ref BarcodeSymbolFrame dst);
+		
+
+		public int frameNumber;
+		public long timestamp;
+		public int symbolCount;
+
+		/// <summary>
+		/// Fixed block of 10 slots. Only the first symbolCount slots are valid.
+		/// </summary>
+		[MarshalAsAttribute (UnmanagedType.ByValArray, SizeConst = 10, ArraySubType = UnmanagedType.Struct)]
+		private BarcodeSymbol[] symbols;
+
+
+		public BarcodeSymbol this [int index] {
+			get {
+				// Only the upper bound is checked here. A negative index falls through to the
+				// array access.
+				if (index < symbolCount)
+					return symbols [index];
+				else
+					throw new IndexOutOfRangeException ("Index must never be greater or equal than symbolCount");
+			}
+		}
+
+
+		public IEnumerator<BarcodeSymbol> GetEnumerator ()
+		{
+			for (int i = 0; i < symbolCount; i++) {
+				yield return this[i];
+			}
+		}
+
+
+		IEnumerator IEnumerable.GetEnumerator ()
+		{
+			// The non-generic enumerator walks all 10 slots, including those beyond symbolCount.
+			return symbols.GetEnumerator ();
+		}
+
+
+		public BarcodeSymbolFrame Clone ()
+		{
+			BarcodeSymbolFrame clone = new BarcodeSymbolFrame ();
+			BarcodeSymbolFrameCopyTo (ref this, ref clone);
+			return clone;
+		}
+	}
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+using UnityEngine;
+
+namespace Veldanix.Arcolib
+{
+	/// <summary>
+	/// Sequential layout that native code fills. Keep the field order unchanged.
+	/// </summary>
+	[StructLayout (LayoutKind.Sequential)]
+	public struct FaceSymbolFrame : ISymbolFrame<FaceSymbol>, IEnumerable<FaceSymbol>, IEnumerable
+	{
+		[DllImportAttribute ("arco", CallingConvention = CallingConvention.Cdecl)]
+		static extern void FaceSymbolFrameCopyTo (ref FaceSymbolFrame src, ref FaceSymbolFrame dst);
+		
+
+		public int frameNumber;
+		public long timestamp;
+		public int symbolCount;
+
+		/// <summary>
+		/// Fixed block of 10 slots. Only the first symbolCount slots are valid.
+		/// </summary>
+		[MarshalAsAttribute (UnmanagedType.ByValArray, SizeConst = 10, ArraySubType = UnmanagedType.Struct)]
+		private FaceSymbol[] symbols;
+
+
+		public FaceSymbol this [int index] {
+			get {
+				// Only the upper bound is checked here. A negative index falls through to the
+				// array access.
+				if (index < symbolCount)
+					return symbols [index];
+				else
+					throw new IndexOutOfRangeException ("Index must never be greater or equal than symbolCount");
+			}
+		}
+
+
+		public IEnumerator<FaceSymbol> GetEnumerator ()
+		{
+			for (int i = 0; i < symbolCount; i++) {
+				yield return this[i];
+			}
+		}
+
+
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator ()
+		{
+			// The non-generic enumerator walks all 10 slots, including those beyond symbolCount.
+			return symbols.GetEnumerator ();
+		}
+
+
+		public FaceSymbolFrame Clone ()
+		{
+			FaceSymbolFrame clone = new FaceSymbolFrame ();
+			FaceSymbolFrameCopyTo (ref this, ref clone);
+			return clone;
+		}
+	}
+}
