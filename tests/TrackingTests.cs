@@ -52,6 +52,7 @@ public class TrackingTests
 		Assert.True (binding.gameobject.activeSelf);
 		Assert.True (symbol.transformMatrix.m23 > 0, "in front of the camera");
 		Assert.True (binding.gameobject.transform.position.z > 0);
+		Assert.Equal (symbol.corners[3].y, scene.Inspector.lastFrame.Clone ()[0].corners[3].y);
 
 		scene.See (null);
 		Assert.Empty (scene.Inspector.lastFrame);
@@ -73,6 +74,24 @@ public class TrackingTests
 		Assert.False (copy.activeSelf);
 		scene.See (View);
 		Assert.Empty (scene.Inspector.lastFrame);
+	}
+
+	[Fact]
+	public void Bindings_in_the_scene_follow_their_saved_models ()
+	{
+		var model = new FeaturesModel ();
+		model.Create (Target);
+		string file = Path.GetTempFileName ();
+		model.Save (file);
+		var scene = new FeaturesScene ();
+		GameObject bound = Engine.Create ("Bound", null, false);
+		scene.Inspector.bindingList.Add (new FeaturesBinding { gameobject = bound, modelData = new TextAsset (File.ReadAllBytes (file)), behaviour = scene.Builder.behaviour });
+		File.Delete (file);
+
+		scene.Start ();
+		scene.See (View);
+
+		Assert.True (bound.activeSelf);
 	}
 
 	[Fact]

@@ -15,6 +15,8 @@
 #include <vector>
 
 #define ARCO extern "C" __attribute__((visibility("default")))
+// C# marshals bool as a 4-byte BOOL, so those values cross as int32_t.
+typedef int32_t BOOL;
 
 namespace {
 
@@ -351,24 +353,24 @@ ARCO void FeaturesModelCreate2(Model* model, unsigned char* imageData, int width
     BuildModel(model, grey);
 }
 
-ARCO void FeaturesModelSetEnabled(Model* model, bool enabled) { model->enabled = enabled; }
-ARCO bool FeaturesModelGetEnabled(Model* model) { return model->enabled; }
+ARCO void FeaturesModelSetEnabled(Model* model, BOOL enabled) { model->enabled = enabled != 0; }
+ARCO BOOL FeaturesModelGetEnabled(Model* model) { return model->enabled; }
 
 ARCO float FeaturesModelGetQualityLevel(Model* model)
 {
     return std::min(1.0f, (float)model->keyPoints.size() / kFullQualityKeyPoints);
 }
 
-ARCO bool FeaturesModelSave(Model* model, const char* filename)
+ARCO BOOL FeaturesModelSave(Model* model, const char* filename)
 {
     std::vector<char> bytes = Serialize(model);
     std::ofstream file(filename, std::ios::binary);
     return (bool)file.write(bytes.data(), bytes.size());
 }
 
-ARCO bool FeaturesModelRead(Model* model, const char* data) { return Deserialize(model, data, SIZE_MAX); }
+ARCO BOOL FeaturesModelRead(Model* model, const char* data) { return Deserialize(model, data, SIZE_MAX); }
 
-ARCO bool FeaturesModelLoad(Model* model, const char* filename)
+ARCO BOOL FeaturesModelLoad(Model* model, const char* filename)
 {
     std::ifstream file(filename, std::ios::binary);
     std::vector<char> bytes((std::istreambuf_iterator<char>(file)), std::istreambuf_iterator<char>());
@@ -398,7 +400,7 @@ ARCO void FeaturesTrackerReset(Tracker* tracker)
     tracker->lastCenters.clear();
 }
 
-ARCO bool FeaturesTrackerHasEnoughFeatures(Tracker* tracker) { return tracker->lastKeyPoints >= kMinKeyPoints; }
+ARCO BOOL FeaturesTrackerHasEnoughFeatures(Tracker* tracker) { return tracker->lastKeyPoints >= kMinKeyPoints; }
 
 ARCO void FeaturesTrackerTrack(Tracker* tracker, unsigned char* pixels, int width, int height, int bytesPerPixel,
     SymbolFrame<FeaturesSymbol>* frame)
