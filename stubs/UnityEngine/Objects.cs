@@ -188,8 +188,9 @@ namespace UnityEngine
 
 		internal void Adopt (Transform old)
 		{
-			(position, rotation, children) = (old.position, old.rotation, old.children);
+			(position, rotation, children, parent) = (old.position, old.rotation, old.children, old.parent);
 			foreach (Transform child in children) child.parent = this;
+			if (parent != null) parent.children[parent.children.IndexOf (old)] = this;
 		}
 	}
 
