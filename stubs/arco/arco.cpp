@@ -418,7 +418,7 @@ ARCO void FeaturesTrackerTrack(Tracker* tracker, unsigned char* pixels, int widt
     int limit = std::min(tracker->options->maxSymbolsPerFrame, 10);
     std::map<uint32_t, cv::Point2f> centers;
     for (uint32_t id = 0; id < tracker->models.size() && frame->symbolCount < limit; id++) {
-        FeaturesSymbol& symbol = frame->symbols[frame->symbolCount];
+        FeaturesSymbol symbol = {};
         if (!tracker->models[id]->enabled ||
             !Locate(tracker->models[id], keyPoints, descriptors, focalPixels, cv::Size(width, height), symbol))
             continue;
@@ -428,7 +428,7 @@ ARCO void FeaturesTrackerTrack(Tracker* tracker, unsigned char* pixels, int widt
         symbol.id = id;
         symbol.trackingState = moved ? 0 : 1;
         centers[id] = center;
-        frame->symbolCount++;
+        frame->symbols[frame->symbolCount++] = symbol;
     }
     tracker->lastCenters = centers;
 }
