@@ -171,16 +171,19 @@ public class LibraryTests
 	}
 
 	[Fact]
-	public void Pose_copies_to_the_transform_at_Unity_rate ()
+	public void Pose_copies_to_the_transform_at_a_rate_set_by_frame_time ()
 	{
 		// A quarter turn about z, at (1, 2, 3).
 		var pose = new Matrix4x4 { m01 = -1, m10 = 1, m22 = 1, m03 = 1, m13 = 2, m23 = 3, m33 = 1 };
 		var transform = new GameObject ().transform;
 
-		Time.time = 25;
+		(Time.time, Time.deltaTime) = (1, 0.01f);
 		pose.CopyTo (transform);
 		Assert.Equal ((0.5f, 1f, 1.5f), (transform.position.x, transform.position.y, transform.position.z));
-		Time.time = 50;
+		Time.time = 100;
+		pose.CopyTo (transform);
+		Assert.Equal ((0.75f, 1.5f, 2.25f), (transform.position.x, transform.position.y, transform.position.z));
+		Time.deltaTime = 0.02f;
 		pose.CopyTo (transform);
 		Assert.Equal ((0, 0, 0.7071f, 0.7071f), (transform.rotation.x, transform.rotation.y, MathF.Round (transform.rotation.z, 4), MathF.Round (transform.rotation.w, 4)));
 		Assert.Equal (3f, transform.position.z);

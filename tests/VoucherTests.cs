@@ -1,4 +1,5 @@
 using System.Linq;
+using FancyScrollView;
 using UnityEngine;
 using Xunit;
 
@@ -63,6 +64,16 @@ public class VoucherTests
 		var scene = Start (1080, 1920, ("兌換券_1_成功兌換", 1));
 
 		Assert.Contains ("ticket=ticket1 redeemed=False", Lines (scene)[2]);
+	}
+
+	[Fact]
+	public void A_cell_given_another_ticket_clears_the_redeemed_mark ()
+	{
+		var scene = Start (1080, 1920, ("兌換券_0_成功兌換", 1));
+
+		scene.ScrollView.UpdateData (new[] { "1", "0" }.Select (m => new Example01CellDto { Message = m }).ToList ());
+
+		Assert.Contains ("cell 0: ticket=ticket1 redeemed=False", Lines (scene)[1]);
 	}
 
 	[Theory]

@@ -35,6 +35,7 @@ namespace FancyScrollView
             {
                 TicketShow.GetComponent<RectTransform>().sizeDelta = new Vector2(500, 666);
             }
+            已兌換.SetActive(false);
 
             // Any numeric Message other than "1" shows the first ticket, and non-numeric text
             // throws.

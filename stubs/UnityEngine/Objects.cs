@@ -17,7 +17,17 @@ namespace UnityEngine
 	{
 		public string name { get; set; }
 
-		public static implicit operator bool (Object o) => !ReferenceEquals (o, null);
+		bool destroyed;
+
+		public static implicit operator bool (Object o) => !ReferenceEquals (o, null) && !o.destroyed;
+
+		/// <summary>
+		/// From now on the object tests false, as a destroyed object does.
+		/// </summary>
+		public static void Destroy (Object obj)
+		{
+			if (!ReferenceEquals (obj, null)) obj.destroyed = true;
+		}
 
 		/// <summary>
 		/// Copies the game object with its children and components; references inside the copy point at the copy.
@@ -202,6 +212,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time { get; set; }
+		public static float deltaTime { get; set; }
 	}
 
 	public static class Screen

@@ -51,8 +51,7 @@ namespace Veldanix.Arcolib
 
 		IEnumerator IEnumerable.GetEnumerator ()
 		{
-			// The non-generic enumerator walks all 10 slots, including those beyond symbolCount.
-			return symbols.GetEnumerator ();
+			return GetEnumerator ();
 		}
 
 

@@ -50,8 +50,7 @@ namespace Veldanix.Arcolib
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator ()
 		{
-			// The non-generic enumerator walks all 10 slots, including those beyond symbolCount.
-			return symbols.GetEnumerator ();
+			return GetEnumerator ();
 		}
 
 

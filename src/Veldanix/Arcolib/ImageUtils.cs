@@ -52,15 +52,19 @@ namespace Veldanix.Arcolib
 			int height = 0;
 			int bytesPerPixel = 0;
 			if (File.Exists (imageFile)) {
+				IntPtr imageDataPtr = IntPtr.Zero;
 				try {
-					IntPtr imageDataPtr = LoadImageInBuffer (imageFile, ref width, ref height, ref bytesPerPixel, (int)flipMode);
+					imageDataPtr = LoadImageInBuffer (imageFile, ref width, ref height, ref bytesPerPixel, (int)flipMode);
 					texture = new Texture2D (width, height, (TextureFormat)bytesPerPixel, false);
 					texture.LoadRawTextureData (imageDataPtr, width * height * bytesPerPixel);
 					texture.mipMapBias = -0.3f;
 					texture.Apply (false);
-					DisposeImageBuffer (imageDataPtr);
 				} catch {
 					throw new InvalidOperationException ("LoadImage has failed!");
+				} finally {
+					if (imageDataPtr != IntPtr.Zero) {
+						DisposeImageBuffer (imageDataPtr);
+					}
 				}
 			}
 			return texture;

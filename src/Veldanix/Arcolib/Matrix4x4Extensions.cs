@@ -17,12 +17,12 @@ namespace Veldanix.Arcolib
 			if (applyOrientation) {
 				Quaternion rotation = Quaternion.identity;
 				MatrixOrientationToQuaternion (ref m, ref rotation);
-				// t is Time.time * 0.02, so it grows with elapsed time. At 10 s it is 0.2, and
-				// from 50 s on it clamps to 1, so the pose snaps to the target.
-				transform.rotation = Quaternion.Slerp (transform.rotation, rotation, Time.time * LerpTime);
+				// t is the frame time over 0.02 s, so a frame of 0.01 s goes half way, and one of 0.02 s
+				// or more reaches the target.
+				transform.rotation = Quaternion.Slerp (transform.rotation, rotation, Time.deltaTime / LerpTime);
 			}
 			// Column 3 of the matrix holds the translation.
-			transform.position = Vector3.Lerp (transform.position, m.GetColumn (3), Time.time * LerpTime);
+			transform.position = Vector3.Lerp (transform.position, m.GetColumn (3), Time.deltaTime / LerpTime);
 		}
 	}
 }

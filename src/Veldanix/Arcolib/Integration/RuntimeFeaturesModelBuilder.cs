@@ -26,6 +26,7 @@ namespace Veldanix.Arcolib.Integration
 
             FeaturesModel model = new FeaturesModel();
             model.Create(crop, new Rect());
+            Destroy(crop);
             // Models scoring below 0.1 are dropped, and no copy of target is made for them.
             if (model.qualityLevel >= 0.1f)
             {
@@ -55,7 +56,7 @@ namespace Veldanix.Arcolib.Integration
         {
             if (!featuresInspector) return;
             FeaturesTracker t = (FeaturesTracker)featuresInspector.GetTracker();
-            t.Reset();
+            if (t) t.Reset();
             behaviour.Reset();
             featuresInspector.bindingList.Clear();
         }
