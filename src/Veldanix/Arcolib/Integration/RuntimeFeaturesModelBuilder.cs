@@ -6,21 +6,17 @@ namespace Veldanix.Arcolib.Integration
         public FeaturesTrackerInspector featuresInspector;
         public TrackerBehavior behaviour;
         public GameObject target;
-        public RuntimeFeaturesModelBuilder()
-        {
-
-        }
         public void BuildModelFromInput()
         {
             if (!featuresInspector) return;
-            FeaturesTracker t = (FeaturesTracker)featuresInspector.GetTracker();
+            FeaturesTracker t = featuresInspector.GetTracker();
             // Nothing is built unless the current frame has enough features.
             if (!t || !t.hasEnoughFeatures) return;
-            InputSource cinput = (InputSource)t.input;
+            InputSource cinput = t.input;
 
-            Texture2D crop = new Texture2D(cinput.width, cinput.height, (TextureFormat)(cinput.bytesPerPixel), false);
+            Texture2D crop = new Texture2D(cinput.width, cinput.height, (TextureFormat)cinput.bytesPerPixel, false);
             // Byte count of the raw frame, e.g. 640 × 480 × 3 = 921,600 bytes.
-            int pixelsSize = cinput.width * cinput.height * (cinput.bytesPerPixel);
+            int pixelsSize = cinput.width * cinput.height * cinput.bytesPerPixel;
             crop.LoadRawTextureData(cinput.pixelsData, pixelsSize);
             crop.Apply(updateMipmaps: false);
 
@@ -39,7 +35,7 @@ namespace Veldanix.Arcolib.Integration
         public void AppendModelWithBinding(FeaturesModel model, GameObject customObject)
         {
             if (!featuresInspector) return;
-            FeaturesTracker t = (FeaturesTracker)featuresInspector.GetTracker();
+            FeaturesTracker t = featuresInspector.GetTracker();
             if (t)
             {
                 FeaturesBinding b = new FeaturesBinding();
@@ -55,7 +51,7 @@ namespace Veldanix.Arcolib.Integration
         public void RemoveAllBindings()
         {
             if (!featuresInspector) return;
-            FeaturesTracker t = (FeaturesTracker)featuresInspector.GetTracker();
+            FeaturesTracker t = featuresInspector.GetTracker();
             if (t) t.Reset();
             behaviour.Reset();
             featuresInspector.bindingList.Clear();
