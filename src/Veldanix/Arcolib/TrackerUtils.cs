@@ -19,8 +19,7 @@ namespace Veldanix.Arcolib
 		/// </summary>
 		public static UInt32 GetHashCode (string data)
 		{
-			UInt32 result = TrackerUtilsGetHashCode (data);
-			return result;
+			return TrackerUtilsGetHashCode (data);
 		}
 	}
 }
