@@ -74,25 +74,25 @@ namespace Veldanix.Arcolib
 		public static void WebCamTextureToData (WebCamTexture wcamTexture, byte[] data, ImageFlipMode mode, Color32[] colors = null)
 		{
 			if (wcamTexture != null && data != null) {
-				GCHandle pixelsGcHowner = default(GCHandle);
+				GCHandle pixelsHandle = default(GCHandle);
 				try {
 					if (colors == null) {
 						Color32[] sourceColorArray = wcamTexture.GetPixels32 ();
-						pixelsGcHowner = GCHandle.Alloc (sourceColorArray, GCHandleType.Pinned);
+						pixelsHandle = GCHandle.Alloc (sourceColorArray, GCHandleType.Pinned);
 					} else {
 						wcamTexture.GetPixels32(colors);
-						pixelsGcHowner = GCHandle.Alloc (colors, GCHandleType.Pinned);
+						pixelsHandle = GCHandle.Alloc (colors, GCHandleType.Pinned);
 					}
 
 					int width = wcamTexture.width;
 					int height = wcamTexture.height;
-					FlipImagePixels (pixelsGcHowner.AddrOfPinnedObject (), width, height, 4, mode);
-					Marshal.Copy (pixelsGcHowner.AddrOfPinnedObject (), data, 0, width * height * 4);
+					FlipImagePixels (pixelsHandle.AddrOfPinnedObject (), width, height, 4, mode);
+					Marshal.Copy (pixelsHandle.AddrOfPinnedObject (), data, 0, width * height * 4);
 				} catch {
 					throw new InvalidOperationException ("WebCamTextureToData has failed!");
 				} finally {
-					if (pixelsGcHowner != default(GCHandle)) {
-						pixelsGcHowner.Free ();
+					if (pixelsHandle != default(GCHandle)) {
+						pixelsHandle.Free ();
 					}
 				}
 			}  else {
