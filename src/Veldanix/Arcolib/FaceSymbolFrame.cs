@@ -48,7 +48,7 @@ namespace Veldanix.Arcolib
 		}
 
 
-		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator ()
+		IEnumerator IEnumerable.GetEnumerator ()
 		{
 			return GetEnumerator ();
 		}

@@ -47,7 +47,7 @@ namespace Veldanix.Arcolib
 		}
 
 
-		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator ()
+		IEnumerator IEnumerable.GetEnumerator ()
 		{
 			return GetEnumerator ();
 		}
