@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using FancyScrollView;
 
 namespace FancyScrollView
 {
@@ -25,7 +24,7 @@ namespace FancyScrollView
             // Generate and update dummy data
             var items = Enumerable
                 .Range(0, 2)//項目列
-                .Select(i => new Example01CellDto { Message = string.Empty + i })
+                .Select(i => new Example01CellDto { Message = i.ToString() })
                 .ToList();
             // Cells parse Message as an int, so it must stay "0" or "1".
             scrollView.UpdateData(items);
